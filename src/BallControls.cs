@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class BallControls : MonoBehaviour {
+	public static bool isshield;
+	public bool isclone;
+	public ParticleSystem destructionparticle;
+}
