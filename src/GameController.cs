@@ -202,6 +202,10 @@ public class GameController : MonoBehaviour {
 	
 	}
 
+	void DisableText(){
+		currentpointsqueue.transform.parent.gameObject.SetActive (false);
+	}
+
 	/// <summary>
 	/// Initializes the level.
 	/// </summary>

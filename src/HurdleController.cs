@@ -50,6 +50,7 @@ public class HurdleController : MonoBehaviour {
 		// the collision and the trigger fire.
 		if (other.gameObject.CompareTag ("Border") && !destroyed) {
 			game_controller.ReSpawn ();
+			game_controller.LevelManagement ();
 			Debug.Log ("whatshappening");
 			gameObject.SetActive (false);
 			destroyed = true;
@@ -84,6 +85,7 @@ public class HurdleController : MonoBehaviour {
 	void OnTriggerEnter(Collider other){
 		if (other.gameObject.CompareTag ("Border") && !destroyed) {
 			game_controller.ReSpawn ();
+			game_controller.LevelManagement ();
 			Debug.Log ("whatshappening");
 			gameObject.SetActive (false);
 			destroyed = true;

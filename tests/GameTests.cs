@@ -39,4 +39,25 @@ public class GameTests {
 		Assert.Equal (1, Application.loadedLevel);
 		Assert.NotNull (Game);
 	}
+
+	[Fact]
+	public void PassedHurdleScoresTheLevelNumberAndItsPopupHidesASecondLater (){
+		Play ("LevelNumber=6");
+		var screen = Host.Do ("wait 4.2");
+		Assert.Contains ("ScoreText=6 ", screen);
+		Assert.Contains ("points0=+6 [popup0]", screen);
+		Assert.Equal (1, Game.levelprogress.value);
+		Assert.DoesNotContain ("[popup0]", Host.Do ("wait 1"));
+		Assert.Equal (0, Logged ("Trying to Invoke"));
+	}
+
+	[Fact]
+	public void LevelGoesUpAfterItsCountOfHurdles (){
+		Play ();
+		// The first hurdle passes the border at 4 s, the 20th at 32.5 s.
+		Assert.Contains ("ScoreText=20 CurrentLevelText=2 NextLevelText=3", Host.Do ("wait 33"));
+		Assert.Equal (2, PlayerPrefs.GetInt ("LevelNumber"));
+		Assert.InRange (log.ToString ().IndexOf ("Start: Level 1 Complete"), 0, log.ToString ().IndexOf ("Start: Level 2 Start"));
+		Assert.Equal (0, Game.levelprogress.value);
+	}
 }
