@@ -39,13 +39,16 @@ namespace UnityEngine {
 			foreach (var body in Object.FindObjectsOfType<Rigidbody> ()) {
 				body.transform.position += body.velocity * Time.deltaTime;
 			}
-			foreach (var script in Object.FindObjectsOfType<MonoBehaviour> ()) {
-				if (!script.gameObject.activeInHierarchy) continue;
-				if (!script.started) {
+			// Start runs before any Update, also for what another Start brought into play.
+			MonoBehaviour[] fresh;
+			while ((fresh = Object.FindObjectsOfType<MonoBehaviour> ().Where (s => !s.started).ToArray ()).Length > 0) {
+				foreach (var script in fresh) {
 					script.started = true;
 					script.Call ("Start");
 				}
-				script.Call ("Update");
+			}
+			foreach (var script in Object.FindObjectsOfType<MonoBehaviour> ()) {
+				if (script.gameObject.activeInHierarchy) script.Call ("Update");
 			}
 			foreach (var call in invokes.Where (i => i.at <= Time.time).ToList ()) {
 				invokes.Remove (call);
