@@ -1,7 +1,7 @@
 using UnityEngine;
 using GameAnalyticsSDK;
 
-public class GA_TestLogEvents : MonoBehaviour {
+public class GA_TestLogEvents {
 	private static GA_TestLogEvents instance;
 	private GA_TestLogEvents() { }
 	public static GA_TestLogEvents Instance{

@@ -1,9 +1,6 @@
 using UnityEngine;
 
-public class GamePlaySetting : MonoBehaviour {
-	/// <summary>
-	/// The instance property builds the object with new instead of finding or adding a component.
-	/// </summary>
+public class GamePlaySetting {
 	private static GamePlaySetting instance;
 	private GamePlaySetting() { }
 	public static GamePlaySetting Instance{

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class MopubMediation : MonoBehaviour {
+public class MopubMediation {
 	private static MopubMediation instance;
 	private MopubMediation() { }
 	public static MopubMediation Instance{
