@@ -286,7 +286,7 @@ public class GameController : MonoBehaviour {
 	/// Rewarded-video callback whose arguments are ignored. The "adtrue" flag makes Start keep the
 	/// saved score after the reload.
 	/// </summary>
-	public void adrestart(string adpansl,string unitid,float rewward){
+	public void adrestart(string adunitid,string label,float amount){
 		PlayerPrefs.SetInt ("adtrue", 1);
 		Application.LoadLevel (Application.loadedLevel);
 	}
