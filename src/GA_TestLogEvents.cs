@@ -1,4 +1,3 @@
-using UnityEngine;
 using GameAnalyticsSDK;
 
 public class GA_TestLogEvents {

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 public class MopubMediation {
 	private static MopubMediation instance;
 	private MopubMediation() { }
